@@ -50,7 +50,7 @@ public class DevSmash : MonoBehaviour
                     var rotation = GameManager.instance.anglePointer.rotation.eulerAngles.z;
                     var lerp = Mathf.InverseLerp(-100f, 100f, GameManager.instance.powerIndicator.anchoredPosition.y);
                     var power = Mathf.Lerp(0f, 750f, lerp);
-                    rigidBody.AddForce(new Vector2(0f, Mathf.Sin(Mathf.Deg2Rad * rotation)).normalized * power);
+                    rigidBody.AddForce(new Vector2(0f, Mathf.Sin(Mathf.Deg2Rad * rotation)) * power);
                     GameManager.instance.scrollingSpeed = Mathf.Cos(Mathf.Deg2Rad * rotation) * power / 100f;
                     GameManager.instance.launched = true;
                 }
