@@ -103,7 +103,7 @@ public class DevSmash : MonoBehaviour
     }
 
     private void OnCollisionEnter2D(Collision2D collision) {
-        GameManager.instance.scrollingSpeed = GameManager.instance.scrollingSpeed * .7f;
+        GameManager.instance.scrollingSpeed *= .7f;
         
     }
 
