@@ -103,7 +103,7 @@ public class GameTests
         Assert.Contains("flash", ui.GetComponent<Animator>().triggers);
         Assert.False(game.windowSprite.gameObject.activeSelf || game.powerSelector.activeSelf);
         Assert.True(game.brokenGlass.isPlaying && game.source.isPlaying && game.dev.animator.GetBool("isFlying"));
-        Assert.Equal(Math.Sin(Angle() * Mathf.Deg2Rad) * power * 0.02f - 9.81f * 0.5f * 0.02f, body.velocity.y, 0.001);
+        Assert.Equal(Mathf.Sin(Angle() * Mathf.Deg2Rad) * power * 0.02f - 9.81f * 0.5f * 0.02f, body.velocity.y, 0.001);
         Assert.Equal(Mathf.Cos(Angle() * Mathf.Deg2Rad) * power / 100, game.scrollingSpeed, 0.001);
         Run(1f);
         Assert.Equal(5, game.officeCam.Priority);
